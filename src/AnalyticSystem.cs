@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using PlayFab;
-using PlayFab.ClientModels;
 
 [System.Serializable]
 public class AppsFlyerConversionData
@@ -364,7 +363,7 @@ public class AnalyticSystem : MonoBehaviour
 			props.Add ("launch", GameSave.GameLaunch.ToString());
 			props.Add ("sessions", GameSave.Sessions.ToString());
 			props.Add ("sessionsLifetime", GameSave.SessionsLifetime.ToString());
-			props.Add ("fbLoggedIn", Facebook.Unity.FB.IsLoggedIn.ToString());
+			props.Add ("fbLoggedIn", FacebookController.LoggedIn.ToString());
 			props.Add ("playfabId", GameSave.UUID);
 			props.Add ("deviceID", SystemInfo.deviceUniqueIdentifier);
 			props.Add ("learningRate", GetTotemBonus("Totem1", GameSettings.totem1Bonus).ToString() );

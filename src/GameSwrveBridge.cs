@@ -125,6 +125,11 @@ public class GameSwrveBridge : MonoBehaviour
     }
     public static AdIconControlResource adIconRes = new AdIconControlResource();
 
+    private void Awake()
+    {
+        s_instance = this;
+    }
+
     public static bool Exists()
     {
         // s_instance derives from UnityEngine.Object, so this uses Unity's equality and also

@@ -51,14 +51,14 @@ public class GlobalCreator : MonoBehaviour {
             if (term.Languages[index].ToLower().Contains("tap") || term.Languages[index].ToLower().Contains("finger")) {
                 string to_replace = term.Languages[index];
                 // Scans right to left so that a replacement, which changes the length, never
-                // shifts positions still to be checked. The scan starts at Length-4, so strings
-                // shorter than four characters are never changed.
-                for (int lower = to_replace.Length - 4; lower >= 0; --lower) {
+                // shifts positions still to be checked. The scan starts at Length-3, the last place
+                // a word can start, so strings shorter than three characters are never changed.
+                for (int lower = to_replace.Length - 3; lower >= 0; --lower) {
                     // A match must start a word, so a letter just before this position rules it
                     // out. For example, "Untap" is skipped.
                     if (lower > 0 && char.IsLetter(to_replace[lower - 1])) {
                         continue;
-                    } else if (lower < (to_replace.Length - 6)
+                    } else if (lower < (to_replace.Length - 5)
                     && to_replace[lower + 0] == 'f'
                     && to_replace[lower + 1] == 'i'
                     && to_replace[lower + 2] == 'n'
@@ -67,14 +67,14 @@ public class GlobalCreator : MonoBehaviour {
                     && to_replace[lower + 5] == 'r') {
                         // "finger" must end a word. "fingers" is left alone, but "finger." becomes
                         // "mouse and click.".
-                        if (lower >= (to_replace.Length - 7) || !char.IsLetter(to_replace[lower + 6])) {
+                        if (lower >= (to_replace.Length - 6) || !char.IsLetter(to_replace[lower + 6])) {
                             to_replace = to_replace.Remove(lower, 6);
                             to_replace = to_replace.Insert(lower, "mouse and click");
                             DebugTool.Log("LOCALIZATION Changed " + term.Term + " from:\n" + term.Languages[index] + "\nto:\n" + to_replace);
                             term.Languages[index] = to_replace;
                             continue;
                         }
-                    } else if (lower < (to_replace.Length - 7)
+                    } else if (lower < (to_replace.Length - 6)
                     && to_replace[lower + 0] == 't'
                     && to_replace[lower + 1] == 'a'
                     && to_replace[lower + 2] == 'p'
@@ -83,7 +83,7 @@ public class GlobalCreator : MonoBehaviour {
                     && to_replace[lower + 5] == 'n'
                     && to_replace[lower + 6] == 'g') {
                         // "tapping" becomes "clicking" only when no letter follows it.
-                        if (lower >= (to_replace.Length - 8) || !char.IsLetter(to_replace[lower + 7])) {
+                        if (lower >= (to_replace.Length - 7) || !char.IsLetter(to_replace[lower + 7])) {
                             to_replace = to_replace.Remove(lower, 7);
                             to_replace = to_replace.Insert(lower, "clicking");
                             DebugTool.Log("LOCALIZATION Changed " + term.Term + " from:\n" + term.Languages[index] + "\nto:\n" + to_replace);
@@ -91,9 +91,9 @@ public class GlobalCreator : MonoBehaviour {
                             continue;
                         }
                     }
-                    // Plain "tap" must also end a word. "taps" and "tape" are skipped, but a "tap"
-                    // three characters from the end is still examined.
-                    if (lower < to_replace.Length - 4 && char.IsLetter(to_replace[lower + 3])) {
+                    // Plain "tap" must also end a word. "taps" and "tape" are skipped, and a "tap"
+                    // that ends the term has nothing after it to check.
+                    if (lower < to_replace.Length - 3 && char.IsLetter(to_replace[lower + 3])) {
                         continue;
                     }
                     // Keeps the casing style: "TAP" becomes "CLICK", "Tap" becomes "Click", and

@@ -1,4 +1,6 @@
 public class ItemInstance
 {
-    
+	public string ItemId;
+	public string ItemInstanceId;
+	public int? RemainingUses;
 }

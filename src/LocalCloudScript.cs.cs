@@ -1,8 +1,5 @@
-using AotLib.Core;
-using Ixtarex.GUtilities;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using P31.RestKit.Core;
 using Prime31;
 using System;
 using System.Collections.Generic;
@@ -70,6 +67,9 @@ public class LocalCloudScript : MonoBehaviour
 			break;
 		case "DeleteInventory":
 			cloudResponse = DeleteInventory(args);
+			break;
+		case "RewardOfferwall":
+			cloudResponse = RewardOfferwall(args);
 			break;
 		}
 		if (cloudResponse == null || cloudResponse is bool || cloudResponse is int || cloudResponse is string)
@@ -536,5 +536,13 @@ public class LocalCloudScript : MonoBehaviour
 	private object DeleteInventory(object args)
 	{
 		return true;
+	}
+
+	private object RewardOfferwall(object args)
+	{
+		JObject request = (JObject)args;
+		string currency = (string)request["currency"];
+		GameSave.GainCurrency(currency, (int)request["amount"], "offerwall");
+		return new OfferwallController.RewardOfferwallResponse() { VirtualCurrency = currency, Balance = GameSave.GetCurrency(currency) };
 	}
 }

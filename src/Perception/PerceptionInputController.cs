@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 
 namespace Perception {
 	public class PerceptionInputController : MonoBehaviour {

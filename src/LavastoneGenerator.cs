@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class LavastoneGenerator : MonoBehaviour
+{
+	public enum GeneratorType
+	{
+		Big,
+		Medium,
+		Small
+	}
+}

@@ -1,0 +1,5 @@
+public class PuzzleStepLogic
+{
+	public string completionEvent;
+	public string completionAchievement;
+}

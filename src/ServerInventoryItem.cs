@@ -1,0 +1,6 @@
+/// <summary>
+/// An item the player owns, as the backend keeps it.
+/// </summary>
+public class ServerInventoryItem : ItemInstance
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Costs of the tech menu's research steps.
+/// </summary>
+public class TechSet
+{
+}

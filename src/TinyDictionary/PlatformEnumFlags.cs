@@ -1,0 +1,10 @@
+using System;
+
+namespace TinyDictionary
+{
+    [Flags]
+    public enum PlatformEnumFlags
+    {
+        Windows = 1
+    }
+}
