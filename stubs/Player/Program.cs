@@ -4,6 +4,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
 
 public static class Program
 {
@@ -18,6 +19,7 @@ public static class Program
 			++frames;
 		}
 		Host.Frame(30);
+		Console.WriteLine("Player: running " + string.Join(", ", Array.ConvertAll(Object.FindObjectsOfType<GameObject>(), obj => obj.name)));
 		Console.WriteLine("Player: signed in as " + BaseClientPlugin.UUID + ", launch " + GameSave.GameLaunch + ", sessions " + GameSave.Sessions + ", days active " + GameSave.DaysActive);
 		bool loggedIn = BaseClientPlugin.LoggedIn;
 		Host.Pause(true);
