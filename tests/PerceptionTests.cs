@@ -205,7 +205,7 @@ public class PerceptionTests : Harness
 	}
 
 	[Fact]
-	public void InputHoverOnChangeAndCameraRegionShiftPointerByScaledCorner()
+	public void InputHoverOnChangeAndCameraRegionShiftsPointerByItsCorner()
 	{
 		PerceptionInputController input = Controls();
 		RectTransform r = R();
@@ -216,6 +216,7 @@ public class PerceptionTests : Harness
 		Assert.Equal("TS,HS,Tap,TE,HE (0.00, 0.00)", Mouse(940f, -940f, -100f));
 		r.transform.SetParent(new GameObject("c", typeof(CanvasScaler)).transform, true);
 		r.parent.GetComponent<CanvasScaler>().scaleFactor = 2f;
+		r.position = new Vector3(400f, 50f);
 		input.SetCameraRegion(r);
 		Assert.Equal("TS,HS,Tap,TE (0.00, 0.00)", Mouse(1240f, -1240f));
 	}

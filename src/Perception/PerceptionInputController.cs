@@ -78,13 +78,13 @@ namespace Perception {
 
 				if ( m_cameraRegion != null )
 				{
-					// The region's position and size are scaled to output pixels, and the position
-					// is shifted back by its pivot to get its lower-left corner; the pointer is made
-					// relative to that corner. For example, a region at x 500 with width 400 and
-					// pivot 0.5 at scale 1 gives a corner of 300.
+					// The region's position is scaled to output pixels and shifted back by its
+					// pivot to get its lower-left corner; the pointer is made relative to that
+					// corner. For example, a region at x 500 with width 400 and pivot 0.5 at scale
+					// 1 gives a corner of 300.
 					Vector3 cornerAdjust = m_cameraRegion.position * Utils.GetOutputScale( m_canvasScaler );
-					cornerAdjust.x -= m_cameraRegion.rect.width * m_cameraRegion.pivot.x * Utils.GetOutputScale( m_canvasScaler );
-					cornerAdjust.y -= m_cameraRegion.rect.height * m_cameraRegion.pivot.y * Utils.GetOutputScale( m_canvasScaler );
+					cornerAdjust.x -= m_cameraRegion.rect.width * m_cameraRegion.pivot.x;
+					cornerAdjust.y -= m_cameraRegion.rect.height * m_cameraRegion.pivot.y;
 					m_ray = m_worldCamera.ScreenPointToRay( m_touchInfo.touchLoc - cornerAdjust );
 				}
 				else
@@ -160,8 +160,8 @@ namespace Perception {
 			if ( m_cameraRegion != null )
 			{
 				Vector3 cornerAdjust = m_cameraRegion.position * Utils.GetOutputScale( m_canvasScaler );
-				cornerAdjust.x -= m_cameraRegion.rect.width * m_cameraRegion.pivot.x * Utils.GetOutputScale( m_canvasScaler );
-				cornerAdjust.y -= m_cameraRegion.rect.height * m_cameraRegion.pivot.y * Utils.GetOutputScale( m_canvasScaler );
+				cornerAdjust.x -= m_cameraRegion.rect.width * m_cameraRegion.pivot.x;
+				cornerAdjust.y -= m_cameraRegion.rect.height * m_cameraRegion.pivot.y;
 				m_ray = m_worldCamera.ScreenPointToRay( position - cornerAdjust );
 			}
 			else
@@ -191,8 +191,8 @@ namespace Perception {
 				if ( m_cameraRegion != null )
 				{
 					Vector3 cornerAdjust = m_cameraRegion.position * Utils.GetOutputScale( m_canvasScaler );
-					cornerAdjust.x -= m_cameraRegion.rect.width * m_cameraRegion.pivot.x * Utils.GetOutputScale( m_canvasScaler );
-					cornerAdjust.y -= m_cameraRegion.rect.height * m_cameraRegion.pivot.y * Utils.GetOutputScale( m_canvasScaler );
+					cornerAdjust.x -= m_cameraRegion.rect.width * m_cameraRegion.pivot.x;
+					cornerAdjust.y -= m_cameraRegion.rect.height * m_cameraRegion.pivot.y;
 					m_ray = m_worldCamera.ScreenPointToRay( position - cornerAdjust );
 				}
 				else
