@@ -288,7 +288,7 @@ public class LocalCloudScript : MonoBehaviour
 				{
 					GameSave.GainCurrency(reward.rewardItem, reward.amount, request.item.ToString() + "_purchase");
 					if (rewards.bonuses.ContainsKey(reward.rewardItem))
-						rewards.bonuses[reward.rewardItem] = reward.amount;
+						rewards.bonuses[reward.rewardItem] += reward.amount;
 					else
                         rewards.bonuses.Add(reward.rewardItem, reward.amount);
 					break;
@@ -370,7 +370,7 @@ public class LocalCloudScript : MonoBehaviour
                     {
                         GameSave.GainCurrency(reward.rewardItem, reward.amount, item.item + "_purchase");
                         if (result.bonuses.ContainsKey(reward.rewardItem))
-                            result.bonuses[reward.rewardItem] = reward.amount;
+                            result.bonuses[reward.rewardItem] += reward.amount;
                         else
                             result.bonuses.Add(reward.rewardItem, reward.amount);
                         break;
@@ -498,7 +498,7 @@ public class LocalCloudScript : MonoBehaviour
                                 userprop.Add(new Rewards.UserProperty() { property = tokens[1], value = tokens[2] });
                             break;
                         }
-                    case "salkestart": 
+                    case "salestart": 
                         {
                             if (tokens.Length > 1)
                                 saleTriggers.Add(tokens[1]);
