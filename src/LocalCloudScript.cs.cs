@@ -498,7 +498,7 @@ public class LocalCloudScript : MonoBehaviour
                                 userprop.Add(new Rewards.UserProperty() { property = tokens[1], value = tokens[2] });
                             break;
                         }
-                    case "salestart": 
+                    case "salkestart": 
                         {
                             if (tokens.Length > 1)
                                 saleTriggers.Add(tokens[1]);

@@ -117,7 +117,7 @@ public class CloudScriptTests : Harness
 	public void DeeplinkingReadsEveryTokenKind()
 	{
 		StartGame();
-		JObject r = AskJ("Deeplinking", "product^P^B,gamegift^G^b,gamegift^G^b^T,gamegift^G^b^S^T,gamegift^G^b^S^T^E1,gamegift^G^b^S^T^E1^E2,gift^LS^7,gift^Hat,discount^D^20,rateme,facebook^signin^FB,openstore^bank,openlink^http://x,userprop^k^v,salestart^ElfSale,purchase^Elf,event^E");
+		JObject r = AskJ("Deeplinking", "product^P^B,gamegift^G^b,gamegift^G^b^T,gamegift^G^b^S^T,gamegift^G^b^S^T^E1,gamegift^G^b^S^T^E1^E2,gift^LS^7,gift^Hat,discount^D^20,rateme,facebook^signin^FB,openstore^bank,openlink^http://x,userprop^k^v,salkestart^ElfSale,purchase^Elf,event^E");
 		Assert.Equal(new object[] { 7, 1, true, true, true, "FB", "bank", "http://x", "Elf", "E" }, new object[] { GameSave.GetCurrency("LS"), Count("Hat"), (bool)r["itemgranted"], (bool)r["rategame"], (bool)r["fbsignin"], (string)r["fbbonus"], (string)r["openstore"], (string)r["url"], (string)r["purchase"], (string)r["eventTrigger"] });
 		Assert.Equal("P B D 20 k v ElfSale", string.Join(" ", (string)r["bonus"][0]["sku"], (string)r["bonus"][0]["bonus"], (string)r["discount"][0]["sku"], (string)r["discount"][0]["discount"], (string)r["userprop"][0]["property"], (string)r["userprop"][0]["value"], (string)r["saleTriggers"][0]));
 		Assert.Equal("G b - - - -|G b - T - -|G b S T - -|G b S T E1 -|G b S T E1 E2", string.Join("|", r["gameGifts"].Select(g => string.Join(" ", new[] { "sku", "bonus", "itemSkill", "itemType", "itemExtra1", "itemExtra2" }.Select(k => (string)g[k] ?? "-")))));
