@@ -114,7 +114,7 @@ public class MapInputTests : Harness
 			Host.SetAxis("Mouse ScrollWheel", wheel);
 			Host.Frame(frames);
 			Host.SetKey(key, false);
-			sizes += Mathf.RoundToInt(m_cam.orthographicSize * 100) + " ";
+			sizes += (int)System.Math.Round(m_cam.orthographicSize * 100) + " ";
 		}
 		Assert.Equal("465 500 2000 1850 200 350 ", sizes);
 	}

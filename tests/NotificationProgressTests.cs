@@ -33,7 +33,7 @@ public class NotificationProgressTests : Harness, IDisposable
 
 	private static List<LocalNotificationSave> Saved()
 	{
-		return JsonConvert.DeserializeObject<List<LocalNotificationSave>>(PlayerPrefs.GetString("notifications"));
+		return JsonConvert.DeserializeObject<List<LocalNotificationSave>>(PlayerPrefs.GetString("notifications", ""));
 	}
 
 	private static void Add(string id, string title, long seconds, bool auto = false, bool replace = false)

@@ -55,8 +55,6 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(IEnumerator routine) => Runtime.StartCoroutine(this, routine);
 
 		public void StopCoroutine(Coroutine routine) => Runtime.StopCoroutine(routine);
-
-		public void StopAllCoroutines() => Runtime.StopCoroutines(this);
 	}
 
 	public class Transform : Component

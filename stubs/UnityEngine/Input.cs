@@ -5,7 +5,7 @@ namespace UnityEngine
 {
 	public enum KeyCode
 	{
-		None, A, Z, Delete, Escape, Return, LeftArrow, RightArrow, UpArrow, DownArrow,
+		None, A, Z, Delete, Escape, LeftArrow, RightArrow, UpArrow, DownArrow,
 		Plus, KeypadPlus, Equals, Minus, KeypadMinus, Underscore
 	}
 
@@ -60,7 +60,6 @@ namespace UnityEngine
 		public static float deltaTime => 0.02f;
 		public static float time => (float)(Runtime.s_frame * 0.02);
 		public static float realtimeSinceStartup => time;
-		public static int frameCount => Runtime.s_frame;
 	}
 
 	public static class Screen

@@ -21,7 +21,6 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider { get; internal set; }
-		public Vector3 point { get; set; }
 		public float distance { get; set; }
 	}
 
@@ -87,7 +86,7 @@ namespace UnityEngine
 				if (c is Collider collider && collider.enabled && c.gameObject.activeInHierarchy && (layerMask & (1 << c.gameObject.layer)) != 0
 					&& collider.Intersect(ray) is float distance && distance <= maxDistance)
 				{
-					hits.Add(new RaycastHit { collider = collider, point = ray.origin + ray.direction * distance, distance = distance });
+					hits.Add(new RaycastHit { collider = collider, distance = distance });
 				}
 			}
 			return hits.ToArray();
@@ -101,7 +100,6 @@ namespace UnityEngine
 
 		public static int GetMask(params string[] layerNames) => layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (mask, l) => mask | 1 << l);
 		public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(s_names, layerName);
-		public static string LayerToName(int layer) => layer >= 0 && layer < s_names.Length ? s_names[layer] : "";
 	}
 
 	/// <summary>An orthographic camera: orthographicSize is half the view height in world units.</summary>

@@ -29,12 +29,8 @@ namespace UnityEngine
 		}
 
 		public static string GetString(string key, string defaultValue) => Prefs.TryGetValue(key, out object value) && value is string s ? s : defaultValue;
-		public static string GetString(string key) => GetString(key, "");
 		public static void SetString(string key, string value) => Prefs[key] = value;
-		public static int GetInt(string key, int defaultValue) => Prefs.TryGetValue(key, out object value) && value is int i ? i : defaultValue;
 		public static void SetInt(string key, int value) => Prefs[key] = value;
-		public static bool HasKey(string key) => Prefs.ContainsKey(key);
-		public static void DeleteKey(string key) => Prefs.Remove(key);
 		public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(Prefs, s_options));
 
 		private static readonly JsonSerializerOptions s_options = new JsonSerializerOptions { WriteIndented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
