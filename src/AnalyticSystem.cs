@@ -457,7 +457,7 @@ public class AnalyticSystem : MonoBehaviour
 			return;
 
 
-		DebugTool.Log("<color=#FF8F00FF>Sending UserData: </color>: " +props);
+		DebugTool.Log("<color=#FF8F00FF>Sending UserData: </color>: " +PlayFab.Json.JsonWrapper.SerializeObject(props));
 	}
 
 	public static void ReportUserData(string param, string value)

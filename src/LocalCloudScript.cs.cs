@@ -227,6 +227,7 @@ public class LocalCloudScript : MonoBehaviour
 				else//in case of items
 				{
 					LocalClientPlugin.GrantItem(item);
+					response.items.Add(item);
 				}
 			}
 			response.success = true;
@@ -358,6 +359,7 @@ public class LocalCloudScript : MonoBehaviour
             return result;
         }
         GameSave.UseCurrency(item.item.currency, cost, "purchase item");
+        result.appliedCost = cost;
         LocalClientPlugin.GrantItem(item.item.id, ref result.items);
         for (int i = 0; i < item.bonuses.Length; ++i)
         {
@@ -535,6 +537,8 @@ public class LocalCloudScript : MonoBehaviour
 
 	private object DeleteInventory(object args)
 	{
+		GameSave.Inventory.Clear();
+		EventManager.Cloud.OnServerInventoryUpdated();
 		return true;
 	}
 

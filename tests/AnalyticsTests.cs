@@ -110,6 +110,7 @@ public class AnalyticsTests : Harness
 		Assert.Equal(sent, UserData());
 		EventManager.Cloud.OnCurrenciesResponse(new Dictionary<string, int> { { "LS", 3 }, { "TP", 1 }, { "FD", 2 } });
 		Assert.Equal(sent + 1, UserData());
+		Assert.True(Logged("{\"lavastoneBalance\":\"3\",\"techPointBalance\":\"1\",\"foodBalance\":\"2\"}"));
 	}
 
 	[Fact]

@@ -55,7 +55,7 @@ public class CloudScriptTests : Harness
 		JObject ok = AskJ("AdWatched", JObject.FromObject(new { campaign_id = "ADC12", rewards }));
 		JObject canceled = AskJ("AdWatched", JObject.FromObject(new { campaign_id = "ADC12", rewards, ad_canceled = true }));
 		JObject bad = AskJ("AdWatched", JObject.FromObject(new { campaign_id = "XYZ12", rewards }));
-		Assert.True((bool)ok["success"]);
+		Assert.Equal(new object[] { true, "Hat" }, new object[] { (bool)ok["success"], string.Join(",", ok["items"]) });
 		Assert.Equal(new[] { 5, 2, 5, 2, 1 }, new[] { (int)ok["currencies"]["LS"], (int)ok["currencies"]["FD"], GameSave.GetCurrency("LS"), GameSave.GetCurrency("FD"), Count("Hat") });
 		Assert.Equal(new object[] { false, "Ad Canceled", false, "Bad campaign id XYZ12" }, new object[] { (bool)canceled["success"], (string)canceled["error"], (bool)bad["success"], (string)bad["error"] });
 	}
@@ -99,7 +99,7 @@ public class CloudScriptTests : Harness
 			discounts = new[] { new Rewards.Discount { sku = "Elf", percentage = 20 }, new Rewards.Discount { sku = "Elf", percentage = 10 }, new Rewards.Discount { sku = "Orc", percentage = 50 } }
 		};
 		JObject ok = AskJ("PurchaseItem", request);
-		Assert.Equal(new object[] { 30f, 65, 5, 5, 1, 1, "Elf,Hat" }, new object[] { (float)ok["discount"], GameSave.GetCurrency("LS"), (int)ok["bonuses"]["FD"], GameSave.GetCurrency("FD"), Count("Elf"), Count("Hat"), string.Join(",", ok["items"].Select(i => (string)i["ItemId"])) });
+		Assert.Equal(new object[] { 30f, 35, 65, 5, 5, 1, 1, "Elf,Hat" }, new object[] { (float)ok["discount"], (int)ok["appliedCost"], GameSave.GetCurrency("LS"), (int)ok["bonuses"]["FD"], GameSave.GetCurrency("FD"), Count("Elf"), Count("Hat"), string.Join(",", ok["items"].Select(i => (string)i["ItemId"])) });
 		request.item.cost = 100;
 		Assert.Equal("Insuficient funds", (string)AskJ("PurchaseItem", request)["error"]);
 		Assert.Equal(new[] { 65, 1, 5 }, new[] { GameSave.GetCurrency("LS"), Count("Elf"), GameSave.GetCurrency("FD") });
@@ -124,7 +124,7 @@ public class CloudScriptTests : Harness
 	}
 
 	[Fact]
-	public void DeleteVillageAndV2ResetTheVillageAndDeleteInventoryAnswersTrue()
+	public void DeleteVillageAndV2ResetTheVillageAndDeleteInventoryEmptiesTheInventory()
 	{
 		StartGame();
 		GameSave.SetCurrency("LS", 10);
@@ -133,14 +133,21 @@ public class CloudScriptTests : Harness
 		Assert.Equal(new[] { 0, 0, 1 }, new[] { GameSave.GetCurrency("LS"), Count("Hat"), GameSave.ResetCount });
 		Assert.Equal(0, Ask("DeleteVillageV2", null));
 		Assert.Equal(2, GameSave.ResetCount);
+		LocalClientPlugin.GrantItem("Hat");
+		LocalClientPlugin.GrantItem("Elf");
+		int updates = 0;
+		Action count = () => ++updates;
+		EventManager.Cloud.ServerInventoryUpdated += count;
 		Assert.Equal(true, Ask("DeleteInventory", null));
+		EventManager.Cloud.ServerInventoryUpdated -= count;
+		Assert.Equal(new[] { 0, 0, 1 }, new[] { Count("Hat"), Count("Elf"), updates });
 	}
 
 	[Fact]
 	public void OfferwallAsksCreditsOnLoadFailsToShowKeepsAvailabilityAndCreditsThroughTheCloudScript()
 	{
-		OfferwallController wall = new GameObject("Offerwall", typeof(OfferwallController)).GetComponent<OfferwallController>();
 		StartGame();
+		OfferwallController wall = OfferwallController.Instance;
 		Assert.True(Logged("IronSource: getOfferwallCredits"));
 		wall.Show();
 		Assert.True(Logged("OfferwallController::OfferwallShowFailEvent"));

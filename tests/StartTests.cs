@@ -47,6 +47,7 @@ public class StartTests : Harness
 		Assert.Equal("Click", onScreen.GetComponent<Text>().text);
 
 		AssertEachServiceOnce();
+		Assert.True(OfferwallController.Exists());
 		Assert.True(BaseClientPlugin.LoggedIn);
 
 		Program.BuildLoading();

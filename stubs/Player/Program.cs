@@ -1,6 +1,6 @@
-// Stand-in for the Unity player: it builds the Loading scene (GlobalCreator and LoadingControl), runs
-// frames until the game has loaded and a little after, then pauses, resumes and quits the application
-// as the player would. Everything the game logs is printed.
+// Stand-in for the Unity player: it builds the Loading scene (GlobalCreator, LoadingControl and
+// OfferwallController), runs frames until the game has loaded and a little after, then pauses,
+// resumes and quits the application as the player would. Everything the game logs is printed.
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -31,10 +31,11 @@ public static class Program
 		return loggedIn ? 0 : 1;
 	}
 
-	/// <summary>The Loading scene: GlobalCreator and LoadingControl.</summary>
+	/// <summary>The Loading scene: GlobalCreator, LoadingControl and OfferwallController.</summary>
 	public static void BuildLoading()
 	{
 		new GameObject("GlobalCreator", typeof(GlobalCreator));
 		new GameObject("LoadingControl", typeof(LoadingControl));
+		new GameObject("OfferwallController", typeof(OfferwallController));
 	}
 }
