@@ -106,9 +106,9 @@ public class GameInputControl : MonoBehaviour
 			{
 				uiRay = mainCamera.ScreenPointToRay(touchInfo.touchLoc);
 
-				// Hits are walked in the order Physics.RaycastAll returns them, which is not
-				// sorted by distance.
+				// Physics.RaycastAll returns hits unsorted, so they are walked nearest first.
 				RaycastHit[] taps = Physics.RaycastAll(uiRay, Mathf.Infinity, 1 << LayerMask.NameToLayer(m_worldMask));
+				System.Array.Sort(taps, (a, b) => a.distance.CompareTo(b.distance));
 				skipObject = false;
 				for (int i = 0; i < taps.Length; i++)
 				{

@@ -84,7 +84,7 @@ public class GasImplementation : MonoBehaviour
 	
 	IEnumerator GetTextAtURL(string id, string url, Action<string, string, string> getText)
 	{
-		WWW stream = new WWW(url);
+		using WWW stream = new WWW(url);
 		while (!stream.isDone)
 		{
 			yield return null;

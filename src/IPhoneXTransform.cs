@@ -131,7 +131,7 @@ public class IPhoneXTransform : MonoBehaviour
 			mod_size = true;
 		}
 
-		if(!Mathf.Approximately (m_minHeightOffset, 0))
+		if(!Mathf.Approximately (m_minWidthOffset, 0))
 		{
 			newMinWidth += m_minWidthOffset;
 			mod_min = true;

@@ -117,7 +117,8 @@ public class OfferwallController : MonoBehaviour
         Debug.Log("OfferwallController::OfferwallAdCreditedEvent: I got OfferwallAdCreditedEvent, current credits = " + amount + ", totalCredits = " + dict["totalCredits"]);
 
         GameSystem.InputLock();
-        EventManager.Cloud.CloudScriptResponse += HandleRewardOfferwall;
+        if (m_pendingRewards++ == 0)
+            EventManager.Cloud.CloudScriptResponse += HandleRewardOfferwall;
         JsonObject reward = new JsonObject();
         reward.Add("currency", "CN");
         reward.Add("amount", amount);
@@ -145,6 +146,7 @@ public class OfferwallController : MonoBehaviour
     }
 
     private bool m_bSafetyCoroutineRunning = false;
+    private int m_pendingRewards = 0;
     private IEnumerator _SafetyCoroutine()
     {
         while(true)
@@ -158,7 +160,8 @@ public class OfferwallController : MonoBehaviour
     {
         if (function != "RewardOfferwall")
             return;
-        EventManager.Cloud.CloudScriptResponse -= HandleRewardOfferwall;
+        if (--m_pendingRewards == 0)
+            EventManager.Cloud.CloudScriptResponse -= HandleRewardOfferwall;
         string json = ((JsonObject)args).ToString();
         RewardOfferwallResponse response = JsonWrapper.DeserializeObject<RewardOfferwallResponse>(json);
         if (response != null)

@@ -162,5 +162,13 @@ public class CloudScriptTests : Harness
 		IronSourceEvents.onOfferwallAdCredited(new Dictionary<string, object> { { "credits", "5" }, { "totalCredits", "5" } });
 		EventManager.Cloud.CurrenciesResponse -= capture;
 		Assert.Equal(new object[] { 15, 15, false }, new object[] { GameSave.GetCurrency("CN"), reported["CN"], GameSystem.IsInputLocked() });
+		// Two credits before the server answers: each answer's balance lands, in turn.
+		UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectOfType<LocalCloudScript>());
+		Host.Frame();
+		IronSourceEvents.onOfferwallAdCredited(new Dictionary<string, object> { { "credits", "1" }, { "totalCredits", "6" } });
+		IronSourceEvents.onOfferwallAdCredited(new Dictionary<string, object> { { "credits", "2" }, { "totalCredits", "8" } });
+		EventManager.Cloud.OnCloudScriptResponse("RewardOfferwall", JObject.FromObject(new OfferwallController.RewardOfferwallResponse { VirtualCurrency = "CN", Balance = 16 }));
+		EventManager.Cloud.OnCloudScriptResponse("RewardOfferwall", JObject.FromObject(new OfferwallController.RewardOfferwallResponse { VirtualCurrency = "CN", Balance = 18 }));
+		Assert.Equal(new object[] { 18, false }, new object[] { GameSave.GetCurrency("CN"), GameSystem.IsInputLocked() });
 	}
 }

@@ -120,8 +120,14 @@ public class MapInputTests : Harness
 	}
 
 	[Fact]
-	public void TouchGoesToUiLayerFirstPassesOnWhenSkippedAndNowhereUnderUiOrWhenLocked()
+	public void TouchGoesToUiLayerFirstThenNearestObjectPassesOnWhenSkippedAndNowhereUnderUiOrWhenLocked()
 	{
+		Receiver far = Thing(), near = Thing();
+		far.transform.position = new Vector3(-7.5f, 0f, 5f);
+		near.transform.position = new Vector3(-7.5f, 0f, 2f);
+		Touch(100, 100);
+		Assert.Equal("/TouchStart Tap ", far.Got + "/" + near.Got);
+
 		Receiver skipper = Thing(), world = Thing(), ui = Thing(5);
 		skipper.Skip = true;
 		Touch(640, 700, 760);

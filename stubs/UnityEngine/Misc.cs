@@ -89,7 +89,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>Serves file:// URLs at once and http://localhost or 127.0.0.1 in the background; nothing else.</summary>
-	public class WWW
+	public class WWW : IDisposable
 	{
 		private static readonly HttpClient s_client = new HttpClient();
 		private volatile bool m_isDone;
@@ -119,6 +119,11 @@ namespace UnityEngine
 		public bool isDone => m_isDone;
 		public string error => m_error;
 		public string text => m_text;
+
+		/// <summary>Nothing native is held here: the text is a managed string.</summary>
+		public void Dispose()
+		{
+		}
 
 		private async Task Fetch(Uri uri)
 		{
