@@ -54,7 +54,7 @@ public class PerceptionTests : Harness
 		string.Join(",", Get<List<RectTransform>>(a, "m_buttonList").Select((r, i) => r.gameObject.activeSelf ? Get<List<Text>>(a, "m_buttonTexts")[i].text : "-")));
 
 	[Fact]
-	public void AlertFormsShowTypedMessageButtonsCappedSizeRefuseExtraButtonsCallBackOnce()
+	public void AlertFormsShowTypedMessageButtonsCappedSizeRefuseExtraButtonsCallBackOnceFollowUpStaysShown()
 	{
 		AlertWindow a = Window();
 		string before = Shown(a);
@@ -76,6 +76,9 @@ public class PerceptionTests : Harness
 		Assert.Equal("A||(300.00, 768.00)|-,v,-|Okay,-,-", Shown(a));
 		a.ShowBlocker("B", "b", true);
 		Assert.Equal("B|blocked|(240.00, 128.00)|-,-,b|-,-,-", Shown(a));
+		a.ShowAlert("F", "f", false, b => a.ShowAlert("G", "g"));
+		a.ButtonTap(0);
+		Assert.StartsWith("G|", Shown(a));
 	}
 
 	[Fact]
@@ -104,7 +107,7 @@ public class PerceptionTests : Harness
 	}
 
 	[Fact]
-	public void FileDialogueListsOpensGoesUpMarksAnswersFileOrNewSaveNameCancelFalse()
+	public void FileDialogueListsOpensGoesUpMarksAnswersFileOrNewSaveNameNothingOnEmptyNameCancelFalse()
 	{
 		string root = Application.persistentDataPath + "/d";
 		Directory.CreateDirectory(root + "/sub");
@@ -128,6 +131,7 @@ public class PerceptionTests : Harness
 		void Click(string name) => Array.Find(Entries(), f => Txt(f, "m_label") == name).Click();
 		Show(LoadFile, root, answer);
 		Assert.Equal("Load File Load ~: ..,sub,a.txt", Desc());
+		w.DoAction();
 		Click("sub");
 		Assert.Equal("Load File Open ~: ..,sub*,a.txt", Desc());
 		w.DoAction();

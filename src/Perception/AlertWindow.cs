@@ -181,10 +181,10 @@ namespace Perception {
             if (!Showing) {
                 return;
             }
+            Showing = false;
             if (m_onCloseAction != null) {
                 m_onCloseAction(button);
             }
-            Showing = false;
         }
     }
 }

@@ -136,6 +136,10 @@ namespace Perception {
                 }
                 return;
             }
+            // With no file chosen and no name typed, the window stays open.
+            if (string.IsNullOrEmpty(m_file.text)) {
+                return;
+            }
             // The action is cleared before closing, so HandleCloseEnd does not also report a
             // cancel.
             if (m_currentAction != null) {
