@@ -27,7 +27,7 @@ public class LocalCloudScript : MonoBehaviour
 			cloudResponse = GetTime(args);
 			break;
 		case "DeleteVillage":
-			cloudResponse = DeleteVillager(args);
+			cloudResponse = DeleteVillage(args);
 			break;
 		case "ConfirmTransaction":
 			cloudResponse = ConfirmTransaction(args);
@@ -63,7 +63,7 @@ public class LocalCloudScript : MonoBehaviour
 			cloudResponse = Deeplinking(args);
 			break;
 		case "DeleteVillageV2":
-			cloudResponse = DeleteVillagerV2(args);
+			cloudResponse = DeleteVillageV2(args);
 			break;
 		case "DeleteInventory":
 			cloudResponse = DeleteInventory(args);
@@ -90,7 +90,7 @@ public class LocalCloudScript : MonoBehaviour
 		return response;
 	}
 
-	private object DeleteVillager(object args)
+	private object DeleteVillage(object args)
 	{
 		LocalClientPlugin.DeleteSave();
 		return null;
@@ -305,72 +305,72 @@ public class LocalCloudScript : MonoBehaviour
 	}
 	private object ConsumeItem(object args)
 	{
-        Rewards.ConsumeItemRequest item = args as Rewards.ConsumeItemRequest;
+        Rewards.ConsumeItemRequest request = args as Rewards.ConsumeItemRequest;
         LocalCloudScript.ConsumeItemResponse result = new LocalCloudScript.ConsumeItemResponse()
         {
-            sku = item.item != null ? item.item.ItemId : string.Empty,
+            sku = request.item != null ? request.item.ItemId : string.Empty,
             items = new List<ServerInventoryItem>(),
             success = false,
             error = string.Empty
         };
-        if (item.item == null)
+        if (request.item == null)
         {
             result.error = "Couldn't consume item, bad request";
             return result;
         }
-        result.sku = item.item.ItemId;
-        result.items.Add(item.item);
-        if (item.item.RemainingUses > 1)
+        result.sku = request.item.ItemId;
+        result.items.Add(request.item);
+        if (request.item.RemainingUses > 1)
         {
-            item.item.RemainingUses--;
+            request.item.RemainingUses--;
             EventManager.Cloud.OnServerInventoryUpdated();
         }
         else
-            LocalClientPlugin.RevokeItem(item.item.ItemInstanceId);
+            LocalClientPlugin.RevokeItem(request.item.ItemInstanceId);
         result.success = true;
         return result;
 	}
 	private object PurchaseItem(object args)
 	{
-        Rewards.PurchaseItemRequest item = args as Rewards.PurchaseItemRequest;
+        Rewards.PurchaseItemRequest request = args as Rewards.PurchaseItemRequest;
         float totalDiscount = 0.0f;
         int cost = 0;
         LocalCloudScript.PurchaseItemResponse result = new LocalCloudScript.PurchaseItemResponse()
         {
-            sku = item.item.id,
+            sku = request.item.id,
             items = new List<ServerInventoryItem>(),
             bonuses = new Dictionary<string, int>(),
             discount = 0f,
-            appliedCurrency = item.item.currency,
+            appliedCurrency = request.item.currency,
             appliedCost = 0
         };
-        for (int i = 0; i < item.discounts.Length; ++i)
+        for (int i = 0; i < request.discounts.Length; ++i)
         {
-            Rewards.Discount discount = item.discounts[i];
-            if (discount.sku == item.item.id)
+            Rewards.Discount discount = request.discounts[i];
+            if (discount.sku == request.item.id)
                 totalDiscount += discount.percentage;
         }
         result.discount = totalDiscount;
-        cost = Mathf.CeilToInt(item.item.cost * ((100f - totalDiscount) * 0.01f));
+        cost = Mathf.CeilToInt(request.item.cost * ((100f - totalDiscount) * 0.01f));
 
-        if (GameSave.GetCurrency(item.item.currency) < cost)
+        if (GameSave.GetCurrency(request.item.currency) < cost)
         {
             result.error = "Insuficient funds";
             return result;
         }
-        GameSave.UseCurrency(item.item.currency, cost, "purchase item");
+        GameSave.UseCurrency(request.item.currency, cost, "purchase item");
         result.appliedCost = cost;
-        LocalClientPlugin.GrantItem(item.item.id, ref result.items);
-        for (int i = 0; i < item.bonuses.Length; ++i)
+        LocalClientPlugin.GrantItem(request.item.id, ref result.items);
+        for (int i = 0; i < request.bonuses.Length; ++i)
         {
-            Rewards.Bonus reward = item.bonuses[i];
+            Rewards.Bonus reward = request.bonuses[i];
             switch (reward.rewardItem)
             {
                 case "LS":
                 case "TP":
                 case "FD":
                     {
-                        GameSave.GainCurrency(reward.rewardItem, reward.amount, item.item + "_purchase");
+                        GameSave.GainCurrency(reward.rewardItem, reward.amount, request.item + "_purchase");
                         if (result.bonuses.ContainsKey(reward.rewardItem))
                             result.bonuses[reward.rewardItem] += reward.amount;
                         else
@@ -414,7 +414,7 @@ public class LocalCloudScript : MonoBehaviour
             purchase = string.Empty
         };
 
-        string[] arr = (args as string).Split(',');
+        string[] arr = str.Split(',');
         for (int i = 0; i < arr.Length; ++i)
         {
             string[] tokens = arr[i].Split('^');
@@ -529,7 +529,7 @@ public class LocalCloudScript : MonoBehaviour
 		return res;
 	}
 
-	private object DeleteVillagerV2(object args)
+	private object DeleteVillageV2(object args)
 	{
 		LocalClientPlugin.DeleteSave();
 		return 0;
