@@ -55,7 +55,7 @@ public class AnalyticSystem : MonoBehaviour
 		// instance to wake becomes s_instance.
 		DontDestroyOnLoad(this.gameObject);
 		s_instance = this;
-		EventManager.Load.UserLoaded += HandleGameLoaded;
+		EventManager.Load.UserLoaded += HandleUserLoaded;
 	}
 
 	/// <summary>
@@ -63,7 +63,7 @@ public class AnalyticSystem : MonoBehaviour
 	/// </summary>
 	private void OnDestroy()
 	{
-		EventManager.Load.UserLoaded -= HandleGameLoaded;
+		EventManager.Load.UserLoaded -= HandleUserLoaded;
 		EventManager.System.CurrencyPreSpent -= HandlePreSpent;
 		EventManager.Facebook.FacebookAuthenticationResult -= HandleFacebookAuthenticationResult;
 		EventManager.Facebook.FacebookUserShared -= HandleFacebookShared;
@@ -218,8 +218,6 @@ public class AnalyticSystem : MonoBehaviour
 
 	void HandleStorePurchaseCompleted(string id, string data, string signature)
 	{
-		bool retry = false;
-
 		StoreItemDefinition res = DataStorage.GetStoreItem (id);
 		// Unknown ids return before anything is saved or spent is added.
 		if (res == null)
@@ -291,7 +289,7 @@ public class AnalyticSystem : MonoBehaviour
 	/// before ConnectEvents increments GameLaunch, so its "sessions" value is the previous launch
 	/// count.
 	/// </summary>
-	void HandleGameLoaded()
+	void HandleUserLoaded()
 	{
 		InitializePlugin ();
 
@@ -333,11 +331,7 @@ public class AnalyticSystem : MonoBehaviour
 		launches = GameSave.GameLaunch;
 		GameSave.IncreaseSession ();
 
-		TimeSpan diff = GameSystem.GetGameDateTime() - GameSave.LaunchDate;
 		m_sessionStarted = Utils.realtimeSinceStartup;
-
-		int diffDays = Mathf.FloorToInt((float)diff.TotalDays);
-
 
 		ConnectGameEvents ();
 	}
@@ -427,7 +421,6 @@ public class AnalyticSystem : MonoBehaviour
 
 	private void FirstLaunch()
 	{
-		string dtNow = DateTime.UtcNow.ToShortDateString() + " " + DateTime.UtcNow.ToShortTimeString();
 		GameSave.LaunchDate = DateTime.UtcNow;
 
 		m_firstLaunch = Utils.realtimeSinceStartup;
@@ -532,33 +525,14 @@ public class AnalyticSystem : MonoBehaviour
 
 
 
-		float? numberLookup = null;
 		Dictionary<string, string> paramConvert = new Dictionary<string, string>();
 		List<string> keys = new List<string> (param.Keys);
-		for (int i = 0; i < keys.Count; i++) {
-			numberLookup = param [keys [i]] as float?;
-			if (numberLookup.HasValue) {
-				break;
-			}
-		}
-
-		// Every value is sent as text. A null becomes "null", and boxed int? and float? values
-		// arrive as plain numbers, so ToString prints the number.
+		// Every value is sent as text, and a null becomes "null".
 		for (int i = 0; i < keys.Count; i++) {
 			if (param [keys [i]] == null) {
 				paramConvert.Add (keys [i], "null");
 			} else {
 				paramConvert.Add (keys [i], !(param [keys [i]] is string) ? param [keys [i]].ToString () : param [keys [i]] as string);
-			}
-		}
-
-		if (!numberLookup.HasValue) {
-			for (int i = 0; i < keys.Count; i++) {
-				int? tempNumberLookup = param [keys [i]] as int?;
-				numberLookup = tempNumberLookup != null ? (float?)tempNumberLookup : null;
-				if (numberLookup.HasValue) {
-					break;
-				}
 			}
 		}
 
@@ -575,16 +549,14 @@ public class AnalyticSystem : MonoBehaviour
 	public static void ReportEvent(string event_name, string param_name, int value)
 	{
 		Dictionary<string, object> parameters = new Dictionary<string, object>();
-		int? temp = value;
-		parameters.Add (param_name, temp);
+		parameters.Add (param_name, value);
 		ReportEvent (event_name, parameters);
 	}
 	
 	public static void ReportEvent(string event_name, string param_name, float value)
 	{
 		Dictionary<string, object> parameters = new Dictionary<string, object>();
-		float? temp = value;
-		parameters.Add (param_name, temp);
+		parameters.Add (param_name, value);
 		ReportEvent (event_name, parameters);
 	}
 
@@ -662,7 +634,7 @@ public class AnalyticSystem : MonoBehaviour
 		}
 		// Truncated percentage of all steps. For example, 37 of 120 gives 30.83, which is sent as
 		// 30.
-		ReportUserData ("puzzlesProgress", ((int)(((float)completed / (float)total)*100)).ToString());
+		ReportUserData ("puzzlesProgress", ((int)(((float)completed / total)*100)).ToString());
 	}
 
 
@@ -719,7 +691,7 @@ public class AnalyticSystem : MonoBehaviour
 			}
 		}
 		Dictionary<string, string> props = new Dictionary<string, string>();
-		props.Add ("puzzlesProgress", ((int)(((float)completed / (float)total)*100)).ToString());
+		props.Add ("puzzlesProgress", ((int)(((float)completed / total)*100)).ToString());
 		props.Add ("puzzlesCompleted", completedCount.ToString());
 		UpdateUserProperties (props);
 	}
