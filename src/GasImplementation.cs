@@ -100,7 +100,7 @@ public class GasImplementation : MonoBehaviour
 		if (getText != null)
 		{
 			// Success passes a null error, which GetText treats the same as empty.
-			getText(id, stream.text, (string)null);
+			getText(id, stream.text, null);
 		}
 	}
 	

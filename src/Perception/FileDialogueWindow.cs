@@ -55,7 +55,7 @@ namespace Perception {
         /// <summary>
         /// openAt is normalized to the platform separator when the folder is listed.
         /// </summary>
-        public static void Show(Type type, string openAt, Action<bool, string> path) {
+        public static void Show(Type type, string openAt, Action<bool, string> callback) {
             if (!s_instance) {
                 return;
             }
@@ -63,7 +63,7 @@ namespace Perception {
             if (!s_instance.Pinned) {
                 s_instance.TogglePinned(true);
             }
-            s_instance.m_currentAction = path;
+            s_instance.m_currentAction = callback;
             s_instance.m_currentType = type;
             if (type == Type.LoadFile) {
                 s_instance.Title = "Load File";

@@ -92,7 +92,7 @@ namespace Perception {
 
 				if ( Physics.Raycast( m_ray, out m_hit, Mathf.Infinity, LayerMask.GetMask( m_worldMask ) ) )
 				{
-					// A miss leaves objectHit null from line 73, so the following drag then pans
+					// A miss leaves objectHit null as set above, so the following drag then pans
 					// the camera instead of moving an object.
 					m_touchInfo.objectHit = m_hit.collider.gameObject;
 					if ( m_touchInfo.objectHit != null )
